@@ -48,7 +48,7 @@ namespace ChatServiceLibrary
 
         public void ClearMessages(string strChatId)
         {
-            lstChat.Remove(lstChat.Find(c => c.ChatId.Equals(strChatId)));
+            lstChat.RemoveAll(c => c.ChatId.Equals(strChatId));
         }
 
         public void MessageStatusToRead(string strMsgId)
