@@ -53,7 +53,7 @@ namespace ChatServiceLibrary
 
         public void MessageStatusToRead(string strMsgId)
         {
-            lstChat.Find(c => c.MsgId.Equals(strMsgId)).Status = 1;
+            lstChat.FindAll(c => c.MsgId.Equals(strMsgId)).ForEach(c => c.Status = 1);
         }
 
         public void ClearOldMessages()

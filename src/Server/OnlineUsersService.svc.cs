@@ -22,7 +22,7 @@ namespace ChatServiceLibrary
             lst = lstMembers;
             foreach (var m in lst)
             {
-                m.ChatId = Guid.NewGuid().ToString();
+                m.ChatId = m.ChatId ?? Guid.NewGuid().ToString();
                 if (m.UserId == strUserId)
                     m.CurrentUser = true;
                 else

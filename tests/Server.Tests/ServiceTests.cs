@@ -71,6 +71,7 @@ namespace Server.Tests
         [Fact]
         public void MessageStatusToRead_LeavesOutReadMessage()
         {
+            chat.MessageStatusToRead(Guid.NewGuid().ToString());
             Send(strChatA, "ann", "bob");
             Send(strChatA, "ann", "bob");
             string strMsgId = chat.GetMessages(strChatA, "bob", Recent)[0].MsgId;
@@ -122,6 +123,7 @@ namespace Server.Tests
             Assert.Equal(new[] { true, false }, lst.ConvertAll(m => m.CurrentUser));
             Guid gu;
             Assert.All(lst, m => Assert.True(Guid.TryParse(m.ChatId, out gu)));
+            Assert.Equal(lst.ConvertAll(m => m.ChatId), users.GetOnlineUsers("bob").ConvertAll(m => m.ChatId));
         }
 
         [Fact]
