@@ -30,7 +30,7 @@ namespace ChatServiceLibrary
 
         public List<ChatMsg> GetMessages(string strChatId, string strUserId, ChatMsgStatus chStatus)
         {
-            List<ChatMsg> lst = new List<ChatMsg>();
+            List<ChatMsg> lst;
             if (strChatId.Equals("AllGartaraChats"))
                 return lstChat;
 

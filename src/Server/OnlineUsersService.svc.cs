@@ -18,9 +18,7 @@ namespace ChatServiceLibrary
 
         public List<Member> GetOnlineUsers(string strUserId)
         {
-            List<Member> lst = new List<Member>();
-            lst = lstMembers;
-            foreach (var m in lst)
+            foreach (var m in lstMembers)
             {
                 m.ChatId = m.ChatId ?? Guid.NewGuid().ToString();
                 if (m.UserId == strUserId)
@@ -28,7 +26,7 @@ namespace ChatServiceLibrary
                 else
                     m.CurrentUser = false;
             }
-            return lst;
+            return lstMembers;
         }
 
         public void RemoveOnlieUser(string strUserId)
